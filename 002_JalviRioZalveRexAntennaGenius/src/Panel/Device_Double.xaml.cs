@@ -1,0 +1,496 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using JalviRio.ZalveRex.AntennaGenius.Classes;
+using JalviRio.ZalveRex.AntennaGenius.Client;
+using JalviRio.ZalveRex.AntennaGenius.Panel.Controls;
+
+namespace JalviRio.ZalveRex.AntennaGenius.Panel
+{
+    public partial class Device_Double : Window
+    {
+        public AntennaGenius.Classes.Device Config { get; set; }
+        public AntennaGenius.Client.Device Device { get; set; }
+        private bool UserClosed { get; set; }
+        private string Mode { get; set; }
+        private int Counter = 0;
+        private object BandLock = new object();
+        public Port RadioA { get; set; }
+        public Port RadioB { get; set; }
+
+        public Device_Double(AntennaGenius.Classes.Device device)
+        {
+            InitializeComponent();
+            var g = Config = device;
+            App.CurrentConfig = device;
+
+            #region Configuration
+            Topmost = g.Topmost;
+            Title = string.Format("Antenna Genius - {0}", device.Name);
+            // Both coordinates zero means no saved position, so the default startup location is
+            // kept.
+            if (device.Location_X != 0 || device.Location_Y != 0)
+            {
+                this.WindowStartupLocation = WindowStartupLocation.Manual;
+                this.Left = device.Location_X;
+                this.Top = device.Location_Y;
+            }
+            blurGrid.Visibility = Visibility.Visible;
+            Mode = device.Mode;
+            lblName.Content = device.Name;
+            #endregion
+
+            App.Device = Device = new AntennaGenius.Client.Device(device.Address, device.Port);
+            Device.OnError += (ss, ee) => RefreshData(ss as Exception);
+            Device.OnStateChanged += (ss, ee) => RefreshData();
+            Device.OnConnected += (ss, ee) =>
+            {
+                // The antenna controls are rebuilt on every connect. Old children are cleared, so
+                // a reconnect never duplicates them.
+                CreateAntennas();
+                Counter++;
+
+                RadioA = Device.Ports['A'];
+                RadioB = Device.Ports['B'];
+
+                lblName.Content = Device.Configuration.Name;
+                lblName.ToolTip = "Both - SO2R";
+
+                RefreshAntennas();
+                // Each port's outputs window is created only once and reused on later connects.
+                // Its position is saved when it closes.
+                if (RadioA.Outputs == null)
+                {
+                    var ff = new frmOutputs(null, false);
+                    ff.FormClosing += (sss, eee) =>
+                    {
+                        device.OML_X = ff.Left;
+                        device.OML_Y = ff.Top;
+                        Configuration.Current.Save();
+                    };
+                    ff.Left = device.OML_X;
+                    ff.Top = device.OML_Y;
+                    // A stored position of 0,0 is taken as "never saved", and the window is
+                    // centered instead.
+                    if (ff.Left == 0 && ff.Top == 0) ff.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+                    RadioA.Outputs = ff;
+                }
+                if (RadioB.Outputs == null)
+                {
+                    var ff = new frmOutputs(null, false);
+                    ff.FormClosing += (sss, eee) =>
+                    {
+                        device.OMR_X = ff.Left;
+                        device.OMR_Y = ff.Top;
+                        Configuration.Current.Save();
+                    };
+                    ff.Left = device.OMR_X;
+                    ff.Top = device.OMR_Y;
+                    if (ff.Left == 0 && ff.Top == 0) ff.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+                    RadioB.Outputs = ff;
+                }
+            };
+            Device.OnStatusUpdated += (ss, ee) =>
+            {
+                // Refreshes only while connected. The connect path fills RadioA and RadioB itself
+                // before the data is drawn.
+                if (Device.State == DeviceState.Connected) RefreshData(); // no refresh for OnConnected
+            };
+            Device.OnBandChanged += (ss, ee) =>
+            {
+                // Band-change events are serialized so two rebuilds of the antenna layout cannot
+                // run at once.
+                lock (BandLock) {
+                    RefreshAntennas();
+                }
+            };
+            // The device reports a single channel, so this two-port window cannot serve it. The
+            // mode is saved as "Port A", and closing with ReRoute set opens Device_Single instead
+            // of the main window.
+            Device.OnDeviceIsSingleChannel += (ss, ee) =>
+            {
+                Device.Disconnect();
+                device.Mode = "Port A";
+                Configuration.Current.Save();
+                // Close and ReRoute are marshalled onto this window's dispatcher, because the
+                // handler runs from the client's event.
+                Dispatcher.Invoke(new Action(() =>
+                {
+                    ReRoute = device;
+                    Close();
+                }));
+            };
+
+            Device.Connect();
+            RefreshData();
+        }
+
+        private void CreateAntennas()
+        {
+            antennas.Children.Clear();
+            for (var i = 0; i < Device.Antennas.Count; i++)
+            {
+                var c = new Antenna_Double()
+                {
+                    HorizontalAlignment = HorizontalAlignment.Left,
+                    VerticalAlignment = VerticalAlignment.Top,
+                    Visibility = Visibility.Hidden,
+                    Width = 135,
+                    Tag = i + 1
+                };
+                c.PortAChange += Antenna_Double_PortAChange;
+                c.PortBChange += Antenna_Double_PortBChange;
+                antennas.Children.Add(c);
+            }
+
+            // The width is reset to the XAML width of 157.
+            Width = 157;
+        }
+
+        private void RefreshAntennas()
+        {
+            // calculate position
+            var p = 0;
+            foreach (var p1 in antennas.Children.OfType<Antenna_Double>())
+            {
+                p1.Visibility = Visibility.Hidden;
+                try
+                {
+                    // Each control's Tag holds its index + 1 from CreateAntennas. If the lookup or
+                    // SetAntenna throws, the exception is swallowed and that control stays hidden.
+                    var a = Device.Antennas[(int)p1.Tag];
+                    p1.SetAntenna(a);
+
+                    // An antenna is listed when it covers either port's current band, or when it
+                    // is already selected on either port even though it no longer suits that band.
+                    if (a.Bands.HasFlag(Device.Ports['A'].Band) ||  a.Bands.HasFlag(Device.Ports['B'].Band) || Device.Ports['A'].Antenna?.Number == a.Number || Device.Ports['B'].Antenna?.Number == a.Number)
+                    {
+                        // Visible antennas stack in 33-pixel rows starting 10 pixels down, so the
+                        // third visible one sits at 2 * 33 + 10 = 76.
+                        p1.Margin = new Thickness(10, p++ * 33 + 10, 0, 0);
+                        p1.Visibility = Visibility.Visible;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            if (p == 0)
+            {
+                p = 1;
+            }
+            // An empty list is still sized for one row, so the height is 1 * 33 + 15 + 110 = 158.
+            // That matches the XAML height. Two visible antennas give 191.
+            Height = p * 33 + 15 + 110;
+        }
+
+        private void RefreshData(Exception ex = null)
+        {
+            try
+            {
+                lblName.Content = Device.Configuration.Name;
+            }
+            catch
+            {
+            }
+            // The overlay covers the panel while disconnected, while stack information is missing,
+            // or while the stack is in Local mode.
+            blurGrid.Visibility = (Device.State != DeviceState.Connected || Device.Configuration.Stack == null ||
+                                   Device.Configuration.Stack.Mode == StackMode.Local)
+                ? Visibility.Visible
+                : Visibility.Hidden;
+            lblStatus.Text = Device.Configuration.Stack?.Mode == StackMode.Local
+                ? "Antena Genius is in Slave mode"
+                : Device.State.ToString();
+            if (ex != null)
+            {
+                lblStatus.Text = ex.Message;
+            }
+
+            if (RadioA != null && RadioB != null && Device.State == DeviceState.Connected && Device.Configuration.Stack?.Mode != StackMode.Local)
+            {
+                // get static information
+                lblRadioAMode.Content = RadioA.Mode.ToString();
+                lblRadioABand.Content = Device.Configuration.Bands[RadioA.Band].Name;
+                if (RadioA.Mode == DeviceMode.Operate)
+                {
+                    lblRadioABand.Foreground = Brushes.Green;
+                    lblRadioABand.ToolTip = "Active band: " + lblRadioABand.Content + "\nConnected to FlexRadio";
+                }
+                else
+                {
+                    lblRadioABand.Foreground = Brushes.Black;
+                    lblRadioABand.ToolTip = "Radio band";
+                }
+
+                lblRadioBMode.Content = RadioB.Mode.ToString();
+                lblRadioBBand.Content = Device.Configuration.Bands[RadioB.Band].Name;
+                
+                if (RadioB.Mode == DeviceMode.Operate)
+                {
+                    lblRadioBBand.Foreground = Brushes.Green;
+                    lblRadioBBand.ToolTip = "Active band: " + lblRadioBBand.Content + "\nConnected to FlexRadio";
+                }
+                else
+                {
+                    lblRadioBBand.Foreground = Brushes.Black;
+                    lblRadioBBand.ToolTip = "Radio band";
+                }
+
+                foreach (var r in antennas.Children.OfType<Antenna_Double>())
+                {
+                    // RefreshState is called once from each port's side, with the ports swapped,
+                    // so every antenna control reflects both A and B.
+                    r.RefreshState(Device.Ports['A'], Device.Ports['B'], Device);
+                    r.RefreshState(Device.Ports['B'], Device.Ports['A'], Device);
+
+                    ((frmOutputs)RadioA.Outputs).SetAntenna(Device.Ports['A'].Antenna);
+                    ((frmOutputs)RadioB.Outputs).SetAntenna(Device.Ports['B'].Antenna);
+
+                    ((frmOutputs)RadioA.Outputs).UpdateSelected(Device.Ports['A'].SelectedProfile);
+                    ((frmOutputs)RadioB.Outputs).UpdateSelected(Device.Ports['B'].SelectedProfile);
+                }
+
+            }
+            else if (Device.State != DeviceState.Connected)
+            {
+                // On disconnect the outputs windows are hidden, not closed, so the next connect
+                // can show them again.
+                if (RadioA != null && RadioB != null)
+                {
+                    if (RadioA.Outputs != null) ((frmOutputs)RadioA.Outputs).Hide();
+                    if (RadioB.Outputs != null) ((frmOutputs)RadioB.Outputs).Hide();
+                }
+            }
+        }
+
+        #region Window mechanics
+        private void Window_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton == MouseButton.Left)
+                DragMove();
+        }
+
+        AntennaGenius.Classes.Device ReRoute { get; set; }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // A rerouted close skips the disconnect confirmation and the location save.
+            if (ReRoute != null)
+            {
+                UserClosed = true;
+                Device.Disconnect();
+                Application.Current.MainWindow = new Device_Single(ReRoute);
+                Application.Current.MainWindow.Show();
+            }
+            else
+            {
+                // The question is asked only while connected. Answering No cancels the close and
+                // keeps the connection.
+                if (Device.State != DeviceState.Connected || MessageBox.Show("Are you sure you want to disconnect from " + Device.Configuration.Name + "?", "Disconnect", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.Yes)
+                {
+                    UserClosed = true;
+                    Device.Disconnect();
+                    App.SaveLocation(this, Config);
+                    Application.Current.MainWindow = new Main();
+                    Application.Current.MainWindow.Show();
+                }
+                else
+                {
+                    e.Cancel = true;
+                }
+            }
+        }
+
+        private void btnConfigure_Click(object sender, RoutedEventArgs e)
+        {
+            btnConfigure.ContextMenu.IsOpen = true;
+        }
+
+        private void Button_Minimize(object sender, RoutedEventArgs e)
+        {
+            WindowState = WindowState.Minimized;
+        }
+
+        private void Button_Close(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void ContextMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            var m = (ContextMenu)sender;
+            var df = m.Items.OfType<MenuItem>().ToArray();
+            // These indexes follow the order of the MenuItems in the XAML: 0 always on top, 1
+            // information, 2 configuration, 3 FlexRadio, 4 firmware, 5 about. Reordering the menu
+            // changes which item each line affects.
+            df[0].IsChecked = Topmost;
+            df[2].IsEnabled = df[3].IsEnabled = df[1].IsEnabled = Device.State == DeviceState.Connected;
+            df[3].IsEnabled = Device.State == DeviceState.Connected &&  (RadioA != null && RadioB != null && (RadioA.Mode == DeviceMode.Operate || RadioB.Mode == DeviceMode.Operate));
+            // The last assignment to df[3] is the value that takes effect.
+            df[3].IsEnabled = Device.Configuration.Stack != null && Device.Configuration.Stack.Mode != StackMode.Local;
+            df[4].IsEnabled = true;
+            df[5].IsEnabled = true;
+
+        }
+
+        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            // The setting and the window state are toggled together and saved at once.
+            Config.Topmost = Topmost = !Topmost;
+            Configuration.Current.Save();
+        }
+
+        private void MenuItem_Click_1(object sender, RoutedEventArgs e)
+        {
+            var frm = new frmConfiguration(Device);
+            // Topmost is dropped during the modal dialog so this window does not cover it, and
+            // restored afterwards.
+            var m = Topmost;
+            Topmost = false;
+            var result = frm.ShowDialog();
+            Topmost = m;
+            switch (result)
+            {
+                case System.Windows.Forms.DialogResult.OK:
+                    if (!frm.Config.DHCP && frm.Config.Address != Device.Address)
+                    {
+                        Config.Address = Device.Address = Regex.Replace(frm.Config.Address, @"0*([0-9]+)", "${1}");
+                        Configuration.Current.Save();
+                    }
+                    // The device is rebooted after OK whether or not the address changed. Retry
+                    // reboots without saving anything.
+                    Device.Reboot();
+                    break;
+                case System.Windows.Forms.DialogResult.Retry:
+                    Device.Reboot();
+                    break;
+            }
+        }
+
+        private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+        {
+            var frm = new frmConfigurationFlex(!Device.Configuration.Version.MultiChannel);
+            var m = Topmost;
+            Topmost = false;
+            frm.ShowDialog();
+            Topmost = m;
+        }
+
+        private void Antenna_Double_PortAChange(object sender, RoutedEventArgs e)
+        {
+            var a = e.OriginalSource as Antenna_Double;
+            // Available[1] gates selection for port A, and Available[2] does the same for port B
+            // on line 355.
+            if (a.Available[1]) Device.SelectAntenna(RadioA.Channel, (Antenna)sender);
+        }
+
+        private void Antenna_Double_PortBChange(object sender, RoutedEventArgs e)
+        {
+            var a = e.OriginalSource as Antenna_Double;
+            if (a.Available[2]) Device.SelectAntenna(RadioB.Channel, (Antenna)sender);
+        }
+
+        private void MenuItem_Click_3(object sender, RoutedEventArgs e)
+        {
+            var frm = new frmUpgrade(Config);
+            // The upgrade dialog is shown only when Device.Upgrade returns true. The client
+            // reconnects after the dialog closes.
+            if (Device.Upgrade())
+            {
+                RefreshData();
+                frm.ShowDialog();
+                Device.Connect();
+                RefreshData();
+            }
+        }
+
+        private void MenuItem_Click_4(object sender, RoutedEventArgs e)
+        {
+            var m = Topmost;
+            Topmost = false;
+            var frmAbout = new frmAbout();
+            frmAbout.ShowDialog();
+            Topmost = m;
+        }
+
+        private void MenuItem_Click_5(object sender, RoutedEventArgs e)
+        {
+            var ipInformation = Device.GetIPInformation();
+            var info = new InfoNetwork();
+
+            info.Add(new InfoNetworkitem() { Category = "General", Name = "Identification", Description = "Device identification", Value = Device.Configuration.Ident.ToString() });
+            info.Add(new InfoNetworkitem() { Category = "General", Name = "Device Name", Description = "Device name", Value = Device.Configuration.Name });
+            // Uptime is held as a DateTime where day 1 means zero days. DayOfYear 3 at 05:00:00
+            // shows "2 days 05:00:00", and day 1 shows only the time.
+            info.Add(new InfoNetworkitem() { Category = "General", Name = "Device Uptime", Description = "Device uptime", Value = (Device.Configuration.Version.Uptime.DayOfYear > 1 ? (Device.Configuration.Version.Uptime.DayOfYear - 1) + " days " : "") + Device.Configuration.Version.Uptime.ToString("HH:mm:ss") });
+            info.Add(new InfoNetworkitem() { Category = "General", Name = "Hardware Version", Description = "Device hardware version", Value = Device.Configuration.Version.Hardware.ToString() });
+            // The bootloader row is listed only for bootloader version 1.6 or later.
+            if (Device.Configuration.Version.Bootloader >= new Version(1, 6))
+            {
+                info.Add(new InfoNetworkitem() { Category = "General", Name = "Bootloader version", Description = "Device bootloader version", Value = Device.Configuration.Version.Bootloader.ToString() });
+            }
+            // Production date and serial number are shown only when an initialization date exists.
+            if (Device.Configuration.Version.Initialized != null)
+            {
+                info.Add(new InfoNetworkitem() { Category = "General", Name = "Manfactured", Description = "Device production date", Value = (Device.Configuration.Version.Initialized == null ? "Unknown" : Device.Configuration.Version.Initialized.Value.ToString("yyyy-MM-dd")) });
+                info.Add(new InfoNetworkitem() { Category = "General", Name = "Serial Number", Description = "Device serial number", Value = Device.Configuration.Version.SerialNumber });
+            }
+            info.Add(new InfoNetworkitem() { Category = "General", Name = "Firmware Version", Description = "Device firmware version", Value = Device.Configuration.Version.Firmware.ToString() + (!string.IsNullOrEmpty(Device.Configuration.Version.VersionName) ? "-" + Device.Configuration.Version.VersionName : "") });
+            info.Add(new InfoNetworkitem() { Category = "General", Name = "Firmware Date", Description = "Device firmware build time", Value = Device.Configuration.Version.BuildTime.ToString() });
+
+            info.Add(new InfoNetworkitem() { Category = "Network Information", Name = "MAC Address", Description = "Device MAC address", Value = ipInformation.MAC.ToUpper() });
+            info.Add(new InfoNetworkitem() { Category = "Network Information", Name = "Source", Description = "IP Source", Value = ipInformation.Mode.ToString() });
+            info.Add(new InfoNetworkitem() { Category = "Network Information", Name = "IP Address", Description = "Interface IPv4 address", Value = ipInformation.IPAddress.ToString() });
+            info.Add(new InfoNetworkitem() { Category = "Network Information", Name = "Subnet Mask", Description = "Interface subnet mask", Value = ipInformation.Subnet.ToString() });
+            info.Add(new InfoNetworkitem() { Category = "Network Information", Name = "Default Gateway", Description = "Interface default gateway", Value = ipInformation.Gateway.ToString() });
+
+            info.Add(new InfoNetworkitem() { Category = "Port A", Name = "Mode", Description = "Port A mode", Value = Device.Ports['A'].Mode.ToString() });
+            info.Add(new InfoNetworkitem() { Category = "Port A", Name = "Band", Description = "Port A band", Value = Device.Ports['A'].Band.ToString().Replace("Band_", "") });
+            // The Port B rows are added only when the device reports a B port.
+            if (Device.Ports.ContainsKey('B'))
+            {
+                info.Add(new InfoNetworkitem() { Category = "Port B", Name = "Mode", Description = "Port B mode", Value = Device.Ports['B'].Mode.ToString() });
+                info.Add(new InfoNetworkitem() { Category = "Port B", Name = "Band", Description = "Port B band", Value = Device.Ports['B'].Band.ToString().Replace("Band_", "") });
+            }
+
+            new frmProperties("Device Information", info).ShowDialog();
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            // The outputs forms are separate Windows Forms windows, so they are closed with this
+            // window.
+            if (RadioA != null && RadioA.Outputs != null) ((frmOutputs)RadioA.Outputs).Close();
+            if (RadioB != null && RadioB.Outputs != null) ((frmOutputs)RadioB.Outputs).Close();
+        }
+
+        private void Window_StateChanged(object sender, EventArgs e)
+        {
+            switch (WindowState)
+            {
+                // Minimize and restore are mirrored onto both outputs windows. The Maximized state
+                // is ignored.
+                case WindowState.Minimized:
+                    if (RadioA != null && RadioA.Outputs != null) ((frmOutputs)RadioA.Outputs).WindowState = System.Windows.Forms.FormWindowState.Minimized;
+                    if (RadioB != null && RadioB.Outputs != null) ((frmOutputs)RadioB.Outputs).WindowState = System.Windows.Forms.FormWindowState.Minimized;
+                    break;
+                case WindowState.Normal:
+                    if (RadioA != null && RadioA.Outputs != null) ((frmOutputs)RadioA.Outputs).WindowState = System.Windows.Forms.FormWindowState.Normal;
+                    if (RadioB != null && RadioB.Outputs != null) ((frmOutputs)RadioB.Outputs).WindowState = System.Windows.Forms.FormWindowState.Normal;
+                    break;
+                default:
+                    break;
+            }
+        }
+        #endregion
+    }
+
+
+}

@@ -1,0 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.ComponentModel;
+using System.Net.Sockets;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+namespace JalviRio.ZalveRex.FlexAPI
+{
+  public class Radio
+  {
+    public event EventHandler DataChanged;
+    #region Properties
+
+    public string Model { get; private set; }
+    public string Nickname { get; private set; }
+    public string Callsign { get; private set; }
+    public string SerialNumber { get; private set; }
+    public IPAddress IPAddress { get; private set; }
+    public int Port { get; private set; }
+    private DateTime Discovered { get; set; }
+    internal bool DiscoverExpired { get { return (DateTime.Now - Discovered).TotalSeconds > 10; } }
+    public Version FirmwareVersion { get; private set; }
+    public Version ProtocolVersion { get; private set; }
+
+    private BackgroundWorker Worker { get; set; }
+    public bool Connected { get { return Worker != null; } }
+    public Dictionary<int, Slice> Slices { get; set; }
+    public Slice ActiveSlice { get { return Slices.Select(it => it.Value).Where(it => it.Active).FirstOrDefault(); } }
+    public Slice TXSlice { get { return Slices.Select(it => it.Value).Where(it => it.TX).FirstOrDefault(); } }
+    public decimal? ANT1Frequency { get { return GetFrequency("ANT1"); } }
+    public decimal? ANT2Frequency { get { return GetFrequency("ANT2"); } }
+    public decimal? XVTRFrequency { get { return GetFrequency("XVTR"); } }
+    public decimal? RX_AFrequency { get { return GetFrequency("RX_A"); } }
+    public decimal? RX_BFrequency { get { return GetFrequency("RX_B"); } }
+
+    #endregion
+
+    #region Constructors
+
+    internal Radio(byte[] vita)
+    {
+      // The first 28 bytes of the packet are skipped as header; the rest is space-separated
+      // key=value text.
+      string[] parts = Encoding.UTF8.GetString(vita.Skip(28).ToArray()).Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToArray();
+      foreach(var part in parts)
+      {
+        // Splitting with a limit of two keeps any '=' inside a value, such as a nickname.
+        var data = part.Split(new char[] { '=' }, 2);
+        if (data.Length == 2)
+        {
+          switch(data[0])
+          {
+            case "model":
+              Model = data[1];
+              break;
+            case "nickname":
+              Nickname = data[1];
+              break;
+            case "callsign":
+              Callsign = data[1];
+              break;
+            case "serial":
+              SerialNumber = data[1];
+              break;
+            case "ip":
+              IPAddress = IPAddress.Parse(data[1]);
+              break;
+            case "port":
+              Port = int.Parse(data[1]);
+              break;
+            case "version":
+              FirmwareVersion = Version.Parse(data[1]);
+              break;
+          }
+        }
+      }
+
+      // A packet missing serial, model, ip or port is rejected; discovery swallows this exception
+      // and ignores the packet.
+      if (SerialNumber == null || Model == null || IPAddress == null || Port == 0) throw new Exception("Not valid FlexRadio");
+      Discovered = DateTime.Now;
+      Slices = new Dictionary<int, Slice>();
+    }
+
+    internal void Update(Radio radio)
+    {
+      Model = radio.Model;
+      Nickname = radio.Nickname;
+      Callsign = radio.Callsign;
+      IPAddress = radio.IPAddress;
+      Port = radio.Port;
+      FirmwareVersion = radio.FirmwareVersion;
+      // Refreshing the timestamp is what keeps a known radio from expiring.
+      Discovered = DateTime.Now;
+    }
+
+    #endregion
+
+    #region Methods
+
+    public override string ToString()
+    {
+      return string.Format("{0} ({1}) {2} ({3})", Model, SerialNumber, Nickname, Callsign);
+    }
+
+    public decimal? GetFrequency(string antenna)
+    {
+      decimal? freq;
+      //First look for transmitting frequencies
+      freq = Slices.Select(it => it.Value).Where(it => it.TXAntenna == antenna && it.TX)
+        .Select(it => (decimal?)it.Frequency).FirstOrDefault();
+      if (freq != null) return freq;
+
+      // Otherwise a slice receiving on the antenna ranks above one only transmitting on it, then
+      // active slices first; with no match the result is null.
+      return Slices.Select(it => it.Value).Where(it => it.TXAntenna == antenna || it.RXAntenna == antenna)
+        .OrderByDescending(it => it.RXAntenna == antenna).ThenByDescending(it => it.Active)
+        .Select(it => (decimal?)it.Frequency).FirstOrDefault();
+    }
+
+    /// <summary>
+    /// Connects to FlexRadio
+    /// </summary>
+    public void Connect()
+    {
+      if (Worker != null) return;
+      Worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+      Worker.DoWork += Worker_DoWork;
+      Worker.ProgressChanged += Worker_ProgressChanged;
+      Worker.RunWorkerAsync();
+    }
+
+    private void Worker_DoWork(object sender, DoWorkEventArgs e)
+    {
+      BackgroundWorker worker = sender as BackgroundWorker;
+      // The outer loop reconnects after any failure or dropped link, pausing three seconds between
+      // attempts.
+      while (!worker.CancellationPending)
+      {
+        TcpClient client = new TcpClient();
+        try
+        {
+          client.Connect(new IPEndPoint(IPAddress, Port));
+          if (client.Connected)
+          {
+            var stream = client.GetStream();
+            while (!worker.CancellationPending)
+            {
+              if (!client.Connected) throw new Exception("Not connected");
+              try
+              {
+                List<byte> data = new List<byte>();
+                byte b;
+                // Reads one line up to the newline byte. At end of stream ReadByte returns -1,
+                // which casts to 255, so the loop keeps adding bytes until the link fails.
+                while ((b = (byte)stream.ReadByte()) != 10)
+                  data.Add(b);
+                string line = Encoding.UTF8.GetString(data.ToArray());
+                Console.WriteLine(line);
+                // An empty line throws here, and the inner catch skips it.
+                switch (line[0])
+                {
+                  case 'V':
+                    ProtocolVersion = new Version(line.Substring(1));
+                    break;
+                  case 'H':
+                    // The subscription to all slice status is sent when the 'H' line arrives.
+                    client.Client.Send(Encoding.UTF8.GetBytes("C1|sub slice all\n\r"));
+                    break;
+                  case 'M':
+                  case 'R':
+                  case 'S':
+                    worker.ReportProgress(0, new Response(line));
+                    break;
+                  case 'T':
+                    break;
+                  case 'U':
+                    break;
+                }
+              }
+              catch { }
+            }
+          }
+        }
+        catch { }
+        finally
+        {
+          try { client.Client.Disconnect(true); }
+          catch { }
+          try { client.Close(); }
+          catch { }
+
+          // Slice state is thrown away on every disconnect, so a reconnect rebuilds it from fresh
+          // status lines.
+          Slices = new Dictionary<int, Slice>();
+          if(worker != null)
+          {
+            worker.ReportProgress(100);
+            Thread.Sleep(3000);
+          }
+        }
+      }
+    }
+
+    private void Worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+    {
+      Response response = e.UserState as Response;
+      if (Worker == null || Worker.CancellationPending) return;
+      switch(e.ProgressPercentage)
+      {
+        case 0:
+          switch(response.Type)
+          {
+            case ResponseType.Status:
+              switch (response.Group)
+              {
+                case ResponseGroup.Slice:
+                  Slice slice;
+                  // The first status line for an index creates the slice; later ones update only
+                  // the keys they carry.
+                  if (Slices.ContainsKey(response.Index))
+                    slice = Slices[response.Index].SetData(response);
+                  else
+                    Slices.Add(response.Index, slice = new Slice(response.Index, response));
+                  // A slice reporting in_use=0 is removed, so Slices only ever holds slices in
+                  // use.
+                  if (!slice.InUse) Slices.Remove(response.Index);
+                  // The Response is passed as the sender, not this radio.
+                  if (DataChanged != null) DataChanged(response, new EventArgs());
+                  break;
+              }
+              break;
+          }
+          break;
+          
+      }
+    }
+
+    public void Disconnect()
+    {
+      if(Worker != null)
+      {
+        Worker.CancelAsync();
+        Worker = null;
+      }
+    }
+
+    #endregion
+  }
+}
