@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Flex.Smoothlake.FlexLib;
+using JalviRio.ZalveRex.FlexAPI;
+using API = JalviRio.ZalveRex.FlexAPI.Discovery;
 
 namespace JalviRio.ZalveRex.AntennaGenius.Client
 {
@@ -58,7 +59,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
         {
             get
             {
-                return API.RadioList;
+                return API.Radios;
             }
         }
         #endregion
@@ -146,7 +147,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
             {
                 if (Initialized == false)
                 {
-                    API.Init();
+                    API.StartDiscovery();
                     Initialized = true;
                 }
                 else
@@ -155,7 +156,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                     // lookup at once for radios that were found before this handler was attached.
                     API_RadioAdded(null);
                 }
-                API.RadioAdded += API_RadioAdded;
+                API.RadioDiscovered += API_RadioAdded;
 
                 Connected = true;
             }
@@ -174,9 +175,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
             // later RadioAdded events do not replace a working radio.
             if((Radio == null) || Radio.Connected == false)
             {
-                if (RadioList.Any(it => it.Serial == SerialNumber))
+                if (RadioList.Any(it => it.SerialNumber == SerialNumber))
                 {
-                    Radio = RadioList.FirstOrDefault(it => it.Serial == SerialNumber);
+                    Radio = RadioList.FirstOrDefault(it => it.SerialNumber == SerialNumber);
                     // A radio that is already connected is used as it is; otherwise a failed
                     // Connect clears Radio so a later RadioAdded event can try again.
                     if (Radio.Connected || Radio.Connect())
@@ -187,7 +188,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                         
                         // Runs the channel-added handler for every existing channel, because
                         // SliceAdded only reports channels created after the subscription.
-                        foreach(var it in Radio.SliceList)
+                        foreach(var it in Radio.Slices.Values)
                         {
                             Radio_SliceAdded(it);
                         }
@@ -224,7 +225,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
             {
                 Slice = slice;
                 Slice.PropertyChanged += Slice_PropertyChanged;
-                SetFrequency(Slice.Freq);
+                SetFrequency((double)Slice.Frequency / 1000000);
             }
         }
         private void Radio_SliceRemoved(Slice slice)
@@ -242,12 +243,12 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
         }
         private void Slice_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs pp)
         {
-            // RadioAck is handled like Freq so that the band is set again once the radio
+            // RadioAck is handled like Frequency so that the band is set again once the radio
             // acknowledges the channel.
-            if ((pp.PropertyName == "Freq")
+            if ((pp.PropertyName == "Frequency")
                 || (pp.PropertyName == "RadioAck"))
             {
-                SetFrequency(Slice.Freq);
+                SetFrequency((double)Slice.Frequency / 1000000);
             }
         }
         /// <summary>
@@ -295,7 +296,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
         /// </summary>
         public void Disconnect(bool discR = true)
         {
-            API.RadioAdded -= API_RadioAdded;
+            API.RadioDiscovered -= API_RadioAdded;
             if(Radio != null)
             {
                 Radio.PropertyChanged -= Radio_PropertyChanged;

@@ -83,6 +83,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
     PTP = '2',
 
     GSD = '3',
+
+    S15_To_Set = '4',
   }
 
   /// <summary>

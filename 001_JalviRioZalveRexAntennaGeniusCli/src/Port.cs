@@ -22,6 +22,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
     public bool Inhibited { get; internal set; }
     public int SelectedProfile { get; internal set; }
     public BandSource Source { get; internal set; }
+    public FlexDevice FlexRadio { get; internal set; }
 
     /// <summary>
     /// Typed as object, so callers must cast to whatever they store here.
@@ -40,9 +41,10 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
     public string SerialNumber { get; set; }
     public string Antenna { get; set; }
     public bool Interlock { get; set; }
+    public int SliceIndex { get; set; }
     internal Band Band { get; set; }
 
-    internal FlexDevice()
+    public FlexDevice()
     {
 
     }

@@ -13,12 +13,17 @@ namespace JalviRio.ZalveRex.FlexAPI
   public class Radio
   {
     public event EventHandler DataChanged;
+    public event PropertyChangedEventHandler PropertyChanged;
+    public delegate void SliceEventHandler(Slice slice);
+    public event SliceEventHandler SliceAdded;
+    public event SliceEventHandler SliceRemoved;
     #region Properties
 
     public string Model { get; private set; }
     public string Nickname { get; private set; }
     public string Callsign { get; private set; }
     public string SerialNumber { get; private set; }
+    public string InUseIP { get; private set; }
     public IPAddress IPAddress { get; private set; }
     public int Port { get; private set; }
     private DateTime Discovered { get; set; }
@@ -75,6 +80,9 @@ namespace JalviRio.ZalveRex.FlexAPI
             case "version":
               FirmwareVersion = Version.Parse(data[1]);
               break;
+            case "inuse_ip":
+              InUseIP = data[1];
+              break;
           }
         }
       }
@@ -94,6 +102,11 @@ namespace JalviRio.ZalveRex.FlexAPI
       IPAddress = radio.IPAddress;
       Port = radio.Port;
       FirmwareVersion = radio.FirmwareVersion;
+      if (InUseIP != radio.InUseIP)
+      {
+        InUseIP = radio.InUseIP;
+        if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("InUseIP"));
+      }
       // Refreshing the timestamp is what keeps a known radio from expiring.
       Discovered = DateTime.Now;
     }
@@ -123,15 +136,16 @@ namespace JalviRio.ZalveRex.FlexAPI
     }
 
     /// <summary>
-    /// Connects to FlexRadio
+    /// Connects to FlexRadio; true once the worker runs
     /// </summary>
-    public void Connect()
+    public bool Connect()
     {
-      if (Worker != null) return;
+      if (Worker != null) return true;
       Worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
       Worker.DoWork += Worker_DoWork;
       Worker.ProgressChanged += Worker_ProgressChanged;
       Worker.RunWorkerAsync();
+      return Connected;
     }
 
     private void Worker_DoWork(object sender, DoWorkEventArgs e)
@@ -220,15 +234,21 @@ namespace JalviRio.ZalveRex.FlexAPI
               {
                 case ResponseGroup.Slice:
                   Slice slice;
+                  bool known = Slices.ContainsKey(response.Index);
                   // The first status line for an index creates the slice; later ones update only
                   // the keys they carry.
-                  if (Slices.ContainsKey(response.Index))
+                  if (known)
                     slice = Slices[response.Index].SetData(response);
                   else
                     Slices.Add(response.Index, slice = new Slice(response.Index, response));
                   // A slice reporting in_use=0 is removed, so Slices only ever holds slices in
                   // use.
-                  if (!slice.InUse) Slices.Remove(response.Index);
+                  if (!slice.InUse)
+                  {
+                    Slices.Remove(response.Index);
+                    if (known && SliceRemoved != null) SliceRemoved(slice);
+                  }
+                  else if (!known && SliceAdded != null) SliceAdded(slice);
                   // The Response is passed as the sender, not this radio.
                   if (DataChanged != null) DataChanged(response, new EventArgs());
                   break;

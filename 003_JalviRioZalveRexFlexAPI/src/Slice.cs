@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace JalviRio.ZalveRex.FlexAPI
 {
@@ -15,6 +16,7 @@ mode |  | string |  S |  | | Flex DSP mode of this slice such as USB, LSB, CW, D
 */
   public class Slice
   {
+    public event PropertyChangedEventHandler PropertyChanged;
     public int Index { get; private set; }
     public bool InUse { get; private set; }
     public bool Active { get; private set; }
@@ -36,6 +38,7 @@ mode |  | string |  S |  | | Flex DSP mode of this slice such as USB, LSB, CW, D
     /// </summary>
     internal Slice SetData(Response r)
     {
+      decimal frequency = Frequency;
       InUse = r.GetProperty("in_use", InUse);
       Active = r.GetProperty("active", Active);
       TX = r.GetProperty("tx", TX);
@@ -45,6 +48,7 @@ mode |  | string |  S |  | | Flex DSP mode of this slice such as USB, LSB, CW, D
       Frequency = r.GetProperty("RF_frequency", Frequency);
       // Returning this allows the caller to assign the updated slice in one expression.
       Mode = r.GetProperty("mode", Mode);
+      if (Frequency != frequency && PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("Frequency"));
       return this;
     }
   }
