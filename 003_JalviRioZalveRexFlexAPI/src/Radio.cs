@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.ComponentModel;
+using System.IO;
 using System.Net.Sockets;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -168,11 +169,11 @@ namespace JalviRio.ZalveRex.FlexAPI
               try
               {
                 List<byte> data = new List<byte>();
-                byte b;
-                // Reads one line up to the newline byte. At end of stream ReadByte returns -1,
-                // which casts to 255, so the loop keeps adding bytes until the link fails.
-                while ((b = (byte)stream.ReadByte()) != 10)
-                  data.Add(b);
+                int b;
+                // Reads one line up to the newline byte. The end of the stream means the radio
+                // closed the link, which ends this connection so that it is made again.
+                while ((b = stream.ReadByte()) != 10)
+                  data.Add(b >= 0 ? (byte)b : throw new IOException("Connection closed by the radio"));
                 string line = Encoding.UTF8.GetString(data.ToArray());
                 Console.WriteLine(line);
                 // An empty line throws here, and the inner catch skips it.
@@ -196,7 +197,7 @@ namespace JalviRio.ZalveRex.FlexAPI
                     break;
                 }
               }
-              catch { }
+              catch (Exception ex) when (!(ex is IOException)) { }
             }
           }
         }

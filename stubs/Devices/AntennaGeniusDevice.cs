@@ -33,7 +33,7 @@ namespace Stubs.Devices
       listener = new TcpListener(IPAddress.Any, port);
       listener.Start();
       new Thread(Answer) { IsBackground = true }.Start();
-      new Thread(Accept) { IsBackground = true }.Start();
+      Connections.Accept(listener, Serve);
     }
 
     public void Dispose()
@@ -79,19 +79,6 @@ namespace Stubs.Devices
       catch (Exception) { } // closed
     }
 
-    private void Accept()
-    {
-      try
-      {
-        while (true)
-        {
-          TcpClient client = listener.AcceptTcpClient();
-          new Thread(() => Serve(client)) { IsBackground = true }.Start();
-        }
-      }
-      catch (Exception) { } // stopped
-    }
-
     private void Serve(TcpClient client)
     {
       using (client)
@@ -124,7 +111,7 @@ namespace Stubs.Devices
         switch (words[0])
         {
           case "info":
-            Write(client, records.Concat(new string[] { "end" }));
+            Write(client, records.Concat(new string[] { "end" }).ToArray());
             break;
           case "antenna":
             Broadcast(Update("port " + args[0] + ";", it => it[3] = args[1]));
@@ -203,23 +190,12 @@ namespace Stubs.Devices
 
     private void Broadcast(string record)
     {
-      foreach (TcpClient client in clients)
-        Write(client, record);
+      Connections.Write(clients, new string[] { record });
     }
 
     private static void Write(TcpClient client, params string[] lines)
     {
-      Write(client, (IEnumerable<string>)lines);
-    }
-
-    private static void Write(TcpClient client, IEnumerable<string> lines)
-    {
-      try
-      {
-        byte[] data = Encoding.UTF8.GetBytes(string.Concat(lines.Select(it => it + "\n")));
-        client.GetStream().Write(data, 0, data.Length);
-      }
-      catch (Exception) { } // that client is gone
+      Connections.Write(new TcpClient[] { client }, lines);
     }
 
     private static string ReadLine(Stream stream)
