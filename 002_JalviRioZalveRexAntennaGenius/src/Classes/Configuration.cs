@@ -6,7 +6,7 @@ using Button = System.Windows.Controls.Button;
 using ComboBox = System.Windows.Controls.ComboBox;
 using System.Windows.Controls;
 using System.Windows;
-using DevExpress.Data;
+using FlexRadio = JalviRio.ZalveRex.AntennaGenius.Client.FlexDevice;
 using System.Windows.Interop;
 
 namespace JalviRio.ZalveRex.AntennaGenius.Classes

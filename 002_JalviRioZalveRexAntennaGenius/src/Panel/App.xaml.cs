@@ -9,7 +9,6 @@ using Microsoft.Win32;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows.Automation.Peers;
-using JalviRio.ZalveRex.FlexAPI;
 using JalviRio.ZalveRex.AntennaGenius.Client;
 using System.Text.RegularExpressions;
 using System.Reflection;

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using JalviRio.ZalveRex.AntennaGenius.Classes;
 using JalviRio.ZalveRex.AntennaGenius.Client;
 using JalviRio.ZalveRex.AntennaGenius.Panel.Controls;
+using Configuration = JalviRio.ZalveRex.AntennaGenius.Classes.Configuration;
 
 namespace JalviRio.ZalveRex.AntennaGenius.Panel
 {
@@ -60,6 +61,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
 
                 lblName.Content = Device.Configuration.Name;
                 lblName.ToolTip = "Both - SO2R";
+                Device.SetFlexRadio(RadioA, device.FlexRadioA);
+                Device.SetFlexRadio(RadioB, device.FlexRadioB);
 
                 RefreshAntennas();
                 // Each port's outputs window is created only once and reused on later connects.
@@ -202,10 +205,10 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             // The overlay covers the panel while disconnected, while stack information is missing,
             // or while the stack is in Local mode.
             blurGrid.Visibility = (Device.State != DeviceState.Connected || Device.Configuration.Stack == null ||
-                                   Device.Configuration.Stack.Mode == StackMode.Local)
+                                   Device.Configuration.Stack.Mode == StackMode.Slave)
                 ? Visibility.Visible
                 : Visibility.Hidden;
-            lblStatus.Text = Device.Configuration.Stack?.Mode == StackMode.Local
+            lblStatus.Text = Device.Configuration.Stack?.Mode == StackMode.Slave
                 ? "Antena Genius is in Slave mode"
                 : Device.State.ToString();
             if (ex != null)
@@ -213,12 +216,12 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                 lblStatus.Text = ex.Message;
             }
 
-            if (RadioA != null && RadioB != null && Device.State == DeviceState.Connected && Device.Configuration.Stack?.Mode != StackMode.Local)
+            if (RadioA != null && RadioB != null && Device.State == DeviceState.Connected && Device.Configuration.Stack?.Mode != StackMode.Slave)
             {
                 // get static information
                 lblRadioAMode.Content = RadioA.Mode.ToString();
                 lblRadioABand.Content = Device.Configuration.Bands[RadioA.Band].Name;
-                if (RadioA.Mode == DeviceMode.Operate)
+                if (RadioA.Mode == DeviceMode.LAN)
                 {
                     lblRadioABand.Foreground = Brushes.Green;
                     lblRadioABand.ToolTip = "Active band: " + lblRadioABand.Content + "\nConnected to FlexRadio";
@@ -232,7 +235,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                 lblRadioBMode.Content = RadioB.Mode.ToString();
                 lblRadioBBand.Content = Device.Configuration.Bands[RadioB.Band].Name;
                 
-                if (RadioB.Mode == DeviceMode.Operate)
+                if (RadioB.Mode == DeviceMode.LAN)
                 {
                     lblRadioBBand.Foreground = Brushes.Green;
                     lblRadioBBand.ToolTip = "Active band: " + lblRadioBBand.Content + "\nConnected to FlexRadio";
@@ -332,9 +335,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             // changes which item each line affects.
             df[0].IsChecked = Topmost;
             df[2].IsEnabled = df[3].IsEnabled = df[1].IsEnabled = Device.State == DeviceState.Connected;
-            df[3].IsEnabled = Device.State == DeviceState.Connected &&  (RadioA != null && RadioB != null && (RadioA.Mode == DeviceMode.Operate || RadioB.Mode == DeviceMode.Operate));
+            df[3].IsEnabled = Device.State == DeviceState.Connected &&  (RadioA != null && RadioB != null && (RadioA.Mode == DeviceMode.LAN || RadioB.Mode == DeviceMode.LAN));
             // The last assignment to df[3] is the value that takes effect.
-            df[3].IsEnabled = Device.Configuration.Stack != null && Device.Configuration.Stack.Mode != StackMode.Local;
+            df[3].IsEnabled = Device.Configuration.Stack != null && Device.Configuration.Stack.Mode != StackMode.Slave;
             df[4].IsEnabled = true;
             df[5].IsEnabled = true;
 

@@ -66,6 +66,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
 
                 this.lblName.Content = this.Device.Configuration.Name;
                 this.lblName.ToolTip = this.Radio == this.Device.Ports['A'] ? "Port A" : "Port B";
+                this.Device.SetFlexRadio(this.Radio, this.Radio == this.Device.Ports['A'] ? device.FlexRadioA : device.FlexRadioB);
 
                 this.RefreshAntennas();
 
@@ -190,7 +191,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                 this.lblRadioMode.Content = this.Radio.Mode.ToString();
                 this.lblRadioBand.Content = this.Device.Configuration.Bands[this.Radio.Band].Name;
 
-                if (this.Radio.Mode == Client.DeviceMode.Operate ? false : false)
+                if (this.Radio.Mode == Client.DeviceMode.LAN ? false : false)
                 {
                     this.lblRadioBand.Foreground = System.Windows.Media.Brushes.Green;
                     this.lblRadioBand.ToolTip = "Active band: " + this.lblRadioBand.Content?.ToString() + "\nConnected to FlexRadio";
@@ -275,10 +276,10 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
 
             mitems[0].IsChecked = this.Topmost;
             mitems[1].IsEnabled = mitems[2].IsEnabled = mitems[3].IsEnabled = this.Device.State == Client.DeviceState.Connected;
-            mitems[3].IsEnabled = this.Device.State == Client.DeviceState.Connected && this.Radio != null && this.Radio.Mode == Client.DeviceMode.Operate;
+            mitems[3].IsEnabled = this.Device.State == Client.DeviceState.Connected && this.Radio != null && this.Radio.Mode == Client.DeviceMode.LAN;
             mitems[3].IsEnabled = this.Device.Configuration.Stack != null && this.Device.Configuration.Stack.Mode != Client.StackMode.Slave;
             // This last assignment is the one that decides whether item 3 is enabled.
-            mitems[3].IsEnabled = this.Radio != null && this.Radio.Mode == Client.DeviceMode.Operate;
+            mitems[3].IsEnabled = this.Radio != null && this.Radio.Mode == Client.DeviceMode.LAN;
             mitems[4].IsEnabled = true;
             mitems[5].IsEnabled = true;
         }
@@ -316,9 +317,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             switch (result)
             {
                 case System.Windows.Forms.DialogResult.OK:
-                    if (!config.Config.DHCP && config.Device.Address != this.Device.Address)
+                    if (!config.Config.DHCP && config.Config.Address != this.Device.Address)
                     {
-                        this.Config.Address = this.Device.Address = System.Text.RegularExpressions.Regex.Replace(config.Device.Address, "0*([0-9]+)", "${1}");
+                        this.Config.Address = this.Device.Address = System.Text.RegularExpressions.Regex.Replace(config.Config.Address, "0*([0-9]+)", "${1}");
                         Classes.Configuration.Current.Save();
                     }
                     this.Device.Reboot();

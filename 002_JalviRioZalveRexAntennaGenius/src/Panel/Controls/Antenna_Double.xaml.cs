@@ -73,7 +73,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel.Controls
             var banded = ((Antenna.Bands & banda) == banda);
             var selected = (radio.Antenna == Antenna);
 
-            if (device.Configuration.Stack != null && device.Configuration.Stack.Mode != StackMode.Unstacked)
+            if (device.Configuration.Stack != null && device.Configuration.Stack.Mode != StackMode.Disabled)
             {
                 // Antennas are grouped eight per stack: numbers 1 to 8 give index 0, 9 to 16 give
                 // index 1.

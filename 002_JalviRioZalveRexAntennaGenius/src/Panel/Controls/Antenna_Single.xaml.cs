@@ -52,7 +52,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel.Controls
             Available = ((Antenna.Bands & banda) == banda);
             Selected = (radio.Antenna == Antenna);
 
-            if (device.Configuration.Stack != null && device.Configuration.Stack.Mode != StackMode.Unstacked)
+            if (device.Configuration.Stack != null && device.Configuration.Stack.Mode != StackMode.Disabled)
             {
                 // Eight antennas per stack group, so antenna 9 gives index 1.
                 int index = (Antenna.Number - 1) / 8;
