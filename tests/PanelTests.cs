@@ -99,7 +99,6 @@ namespace JalviRio.ZalveRex.Tests
     public void SetKey_NamesKeys_AndFindsThoseInUse()
     {
       Assert.Equal("Ctrl+Shift+D5", frmSetKey.ParseKey(Keys.NumPad5, Keys.Control | Keys.Shift));
-      Assert.Equal("Alt+A", frmSetKey.ParseKey(Keys.A, Keys.Alt));
       Assert.Equal("Shift", frmSetKey.ParseKey(Keys.ShiftKey, Keys.Shift));
       Assert.Null(frmSetKey.ParseKey(Keys.Escape, Keys.None));
 

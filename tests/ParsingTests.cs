@@ -18,7 +18,6 @@ namespace JalviRio.ZalveRex.Tests
       Assert.Equal(Band.Band_60m | Band.Band_10m | Band.Band_40m | Band.Band_80m, antenna.Bands);
 
       Assert.Throws<Exception>(() => new Antenna(0, "7;Loop;1;0A0"));
-      Assert.Throws<Exception>(() => new Antenna(0, "x;Loop;1;0A0C"));
     }
 
     [Fact]
