@@ -10,7 +10,7 @@ namespace JalviRio.ZalveRex.Tests
 {
   public class DeviceTests
   {
-    private static Device Connect(int port)
+    internal static Device Connect(int port)
     {
       UiThread.Enter();
       Device device = new Device("127.0.0.1", port);

@@ -20,17 +20,6 @@ namespace JalviRio.ZalveRex.Tests
       return Path.Combine(Path.GetTempPath(), "ag-tests", Guid.NewGuid() + ".xml");
     }
 
-    private static AntennaGenius.Client.Device Connect(int port)
-    {
-      UiThread.Enter();
-      AntennaGenius.Client.Device device = new AntennaGenius.Client.Device("127.0.0.1", port);
-      bool connected = false;
-      device.OnConnected += (s, e) => connected = true;
-      device.Connect();
-      UiThread.WaitFor(() => connected);
-      return device;
-    }
-
     private static T Find<T>(Form form, string name) where T : Control
     {
       return (T)form.Controls.Find(name, true).Single();
@@ -142,7 +131,7 @@ namespace JalviRio.ZalveRex.Tests
       int port = UiThread.NewPort();
       using (AntennaGeniusDevice unit = new AntennaGeniusDevice(UiThread.DeviceState(), port))
       {
-        AntennaGenius.Client.Device device = Connect(port);
+        AntennaGenius.Client.Device device = DeviceTests.Connect(port);
         using (frmConfiguration form = new frmConfiguration(device))
         {
           form.Show();
@@ -174,7 +163,7 @@ namespace JalviRio.ZalveRex.Tests
       int port = UiThread.NewPort();
       using (new AntennaGeniusDevice(UiThread.DeviceState(), port))
       {
-        AntennaGenius.Client.Device device = Connect(port);
+        AntennaGenius.Client.Device device = DeviceTests.Connect(port);
         Port a = device.Ports['A'];
         using (frmOutputs form = new frmOutputs(null, true))
         {

@@ -203,7 +203,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             {
             }
             // The overlay covers the panel while disconnected, while stack information is missing,
-            // or while the stack is in Local mode.
+            // or while the stack is in Slave mode.
             blurGrid.Visibility = (Device.State != DeviceState.Connected || Device.Configuration.Stack == null ||
                                    Device.Configuration.Stack.Mode == StackMode.Slave)
                 ? Visibility.Visible
