@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using JalviRio.ZalveRex.AntennaGenius.Client;
 using JalviRio.ZalveRex.FlexAPI;
 using Stubs.Devices;
@@ -71,30 +72,43 @@ namespace JalviRio.ZalveRex.Tests
     }
 
     [Fact]
-    public void Discovery_FindsTheRadio_AndIgnoresAPacketWithoutSerial()
+    public void Discovery_FindsTheRadio_IgnoresAPacketWithoutSerial_AndOnlyTheUiThreadRemovesASilentRadio()
     {
       int port = UiThread.NewPort();
       using (UdpClient sender = new UdpClient())
-      using (FlexRadio radio = StartRadio(port))
       {
         List<Radio> discovered = new List<Radio>();
+        List<Radio> removed = new List<Radio>();
         FlexDiscovery.RadioDiscoveredEventHandler handler = it => discovered.Add(it);
+        FlexDiscovery.RadioDiscoveredEventHandler removal = it => removed.Add(it);
         FlexDiscovery.RadioDiscovered += handler;
+        FlexDiscovery.RadioRemoved += removal;
         try
         {
-          byte[] bad = new byte[28].Concat(Encoding.UTF8.GetBytes("model=NOSERIAL ip=127.0.0.1 port=4992")).ToArray();
-          sender.Send(bad, bad.Length, new IPEndPoint(IPAddress.Loopback, 4992));
-          Radio found = Discover(radio);
+          Radio found;
+          using (FlexRadio radio = StartRadio(port))
+          {
+            byte[] bad = new byte[28].Concat(Encoding.UTF8.GetBytes("model=NOSERIAL ip=127.0.0.1 port=4992")).ToArray();
+            sender.Send(bad, bad.Length, new IPEndPoint(IPAddress.Loopback, 4992));
+            found = Discover(radio);
 
-          Assert.Equal(new[] { found }, discovered.Where(it => it.SerialNumber == radio.Serial));
-          Assert.DoesNotContain(FlexDiscovery.Radios, it => it.Model == "NOSERIAL");
-          Assert.Equal("FLEX-6600", found.Model);
-          Assert.Equal(IPAddress.Loopback, found.IPAddress);
-          Assert.Equal(port, found.Port);
+            Assert.Equal(new[] { found }, discovered.Where(it => it.SerialNumber == radio.Serial));
+            Assert.DoesNotContain(FlexDiscovery.Radios, it => it.Model == "NOSERIAL");
+            Assert.Equal("FLEX-6600", found.Model);
+            Assert.Equal(IPAddress.Loopback, found.IPAddress);
+            Assert.Equal(port, found.Port);
+          }
+
+          // The radio expires after ten silent seconds, but the worker leaves the list to this thread.
+          Thread.Sleep(16000);
+          Assert.Contains(found, FlexDiscovery.Radios);
+          UiThread.WaitFor(() => !FlexDiscovery.Radios.Contains(found));
+          Assert.Contains(found, removed);
         }
         finally
         {
           FlexDiscovery.RadioDiscovered -= handler;
+          FlexDiscovery.RadioRemoved -= removal;
         }
       }
     }
@@ -135,7 +149,7 @@ namespace JalviRio.ZalveRex.Tests
     }
 
     [Fact]
-    public void Response_GroupsOnlySingleDigitSlices_AndRefusesABadLine()
+    public void Response_GroupsOnlySingleDigitSlices_TypesAResult_AndRefusesABadLine()
     {
       Response slice = new Response("S1A|slice 3 in_use=1 RF_frequency=7.150000");
       Assert.Equal(ResponseType.Status, slice.Type);
@@ -147,6 +161,7 @@ namespace JalviRio.ZalveRex.Tests
       Assert.Equal(ResponseType.Status, twelve.Type);
       Assert.Equal(ResponseGroup.Ignored, twelve.Group);
 
+      Assert.Equal(ResponseType.Result, new Response("R1|0|").Type);
       Assert.Throws<Exception>(() => new Response("no handle here"));
     }
   }

@@ -52,14 +52,16 @@ namespace JalviRio.ZalveRex.FlexAPI
           worker.ReportProgress(0, new Radio(client.Receive(ref ep)));
         }
         catch { }
-        // A radio drops out once it has gone more than ten seconds without a fresh announcement.
-        var expired = _radios.Where(it => it.DiscoverExpired).ToList();
+        // A radio drops out once it has gone more than ten seconds without a fresh announcement;
+        // the progress handler takes it out of the list.
+        List<Radio> expired;
+        lock (_radios) expired = _radios.Where(it => it.DiscoverExpired).ToList();
         foreach(var radio in expired)
         {
-          _radios.Remove(radio);
           worker.ReportProgress(100, radio);
         }
       }
+      client.Close();
     }
 
     /// <summary>
@@ -78,14 +80,17 @@ namespace JalviRio.ZalveRex.FlexAPI
           var old = _radios.FirstOrDefault(it => it.SerialNumber == radio.SerialNumber);
           if (old == null)
           {
-            _radios.Add(radio);
+            lock (_radios) _radios.Add(radio);
             if (RadioDiscovered != null) RadioDiscovered(radio);
           }
           else
             old.Update(radio);
           break;
         case 100:
-          if (RadioRemoved != null) RadioRemoved(radio);
+          // The worker reports an expired radio again until it is removed here.
+          bool removed;
+          lock (_radios) removed = _radios.Remove(radio);
+          if (removed && RadioRemoved != null) RadioRemoved(radio);
           break;
       }
     }

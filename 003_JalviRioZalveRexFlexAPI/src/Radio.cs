@@ -33,6 +33,7 @@ namespace JalviRio.ZalveRex.FlexAPI
     public Version ProtocolVersion { get; private set; }
 
     private BackgroundWorker Worker { get; set; }
+    private TcpClient Client { get; set; }
     public bool Connected { get { return Worker != null; } }
     public Dictionary<int, Slice> Slices { get; set; }
     public Slice ActiveSlice { get { return Slices.Select(it => it.Value).Where(it => it.Active).FirstOrDefault(); } }
@@ -156,7 +157,7 @@ namespace JalviRio.ZalveRex.FlexAPI
       // attempts.
       while (!worker.CancellationPending)
       {
-        TcpClient client = new TcpClient();
+        TcpClient client = Client = new TcpClient();
         try
         {
           client.Connect(new IPEndPoint(IPAddress, Port));
@@ -209,9 +210,8 @@ namespace JalviRio.ZalveRex.FlexAPI
           try { client.Close(); }
           catch { }
 
-          // Slice state is thrown away on every disconnect, so a reconnect rebuilds it from fresh
-          // status lines.
-          Slices = new Dictionary<int, Slice>();
+          // Slice state is thrown away on every disconnect (progress 100, on the thread that
+          // handles the status lines), so a reconnect rebuilds it from fresh status lines.
           if(worker != null)
           {
             worker.ReportProgress(100);
@@ -257,7 +257,9 @@ namespace JalviRio.ZalveRex.FlexAPI
               break;
           }
           break;
-          
+        case 100:
+          Slices = new Dictionary<int, Slice>();
+          break;
       }
     }
 
@@ -267,6 +269,9 @@ namespace JalviRio.ZalveRex.FlexAPI
       {
         Worker.CancelAsync();
         Worker = null;
+        // Closing the connection ends a read that waits for the next line.
+        if (Client != null) Client.Close();
+        Slices = new Dictionary<int, Slice>();
       }
     }
 

@@ -66,6 +66,7 @@ namespace JalviRio.ZalveRex.FlexAPI
             }
             break;
           case "R":
+            Type = ResponseType.Result;
             break;
         }
       }
