@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using JalviRio.ZalveRex.AntennaGenius.Client;
 using Stubs.Devices;
 using Xunit;
@@ -190,22 +191,21 @@ namespace JalviRio.ZalveRex.Tests
     }
 
     [Fact]
-    public void Discovery_FindsTheUnitInTheTestNetwork()
+    public void Discovery_FindsTheUnitInTheTestNetwork_AndOnlyTheUiThreadRemovesItOnceItIsSilent()
     {
-      using (new AntennaGeniusDevice(UiThread.DeviceState()))
+      UiThread.Enter();
+      List<DeviceInfo> removed = new List<DeviceInfo>();
+      Discovery.DeviceDiscoveredEventHandler handler = it => removed.Add(it);
+      Discovery.DeviceRemoved += handler;
+      Discovery.StartDiscovery();
+      try
       {
-        UiThread.Enter();
-        Discovery.StartDiscovery();
-        try
+        DeviceInfo found;
+        using (new AntennaGeniusDevice(UiThread.DeviceState()))
         {
           UiThread.WaitFor(() => Discovery.Devices.Any());
+          found = Discovery.Devices.First();
         }
-        finally
-        {
-          Discovery.StopDiscovery();
-        }
-
-        DeviceInfo found = Discovery.Devices.First();
         Assert.Equal(3, found.Group);
         Assert.Equal(1, found.Number);
         Assert.Equal(2, found.Channels);
@@ -213,6 +213,17 @@ namespace JalviRio.ZalveRex.Tests
         Assert.Equal(9007, found.EndPoint.Port);
         Assert.StartsWith("10.77.0.", found.EndPoint.Address.ToString());
         Assert.Equal(found.EndPoint.Address.ToString(), found.Create().Address);
+
+        // The unit expires after ten silent seconds, but the worker leaves the list to this thread.
+        Thread.Sleep(16000);
+        Assert.Equal(new[] { found }, Discovery.Devices);
+        UiThread.WaitFor(() => !Discovery.Devices.Any());
+        Assert.Equal(new[] { found }, removed);
+      }
+      finally
+      {
+        Discovery.StopDiscovery();
+        Discovery.DeviceRemoved -= handler;
       }
     }
   }

@@ -67,6 +67,17 @@ namespace JalviRio.ZalveRex.Tests
         // Port B follows slice 1, but a port in BCD mode takes no band from the radio.
         Assert.Equal(Band.Band_40m, device.Ports['B'].Band);
         Assert.Equal(new[] { Band.Band_20m, Band.Band_40m, Band.Band_None }, bands.ToArray());
+
+        // A connector that lets go of the radio and connects again follows its slice again.
+        device.SetFlexRadio(a, null);
+        a.FlexRadio = new FlexDevice() { SerialNumber = radio.Serial, SliceIndex = 0 };
+        FlexConnector connector = new FlexConnector(device, a);
+        connector.Connect();
+        connector.Disconnect();
+        connector.Connect();
+        radio.Tune(0, 14.2);
+        UiThread.WaitFor(() => a.Band == Band.Band_20m);
+        connector.Disconnect();
         device.Disconnect();
       }
     }

@@ -99,12 +99,13 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                 catch { }
 
                 // Remove any devices whose discovery has expired
-                List<DeviceInfo> discoveryExpired = _devices.Where(it => it.DiscoverExpired).ToList();
+                List<DeviceInfo> discoveryExpired;
+                lock (_devices)
+                  discoveryExpired = _devices.Where(it => it.DiscoverExpired).ToList();
                 foreach (DeviceInfo radio in discoveryExpired)
                 {
-                  _devices.Remove(radio);
-                  // Progress 100 carries a removal; the device is already taken out of the list
-                  // here on the worker thread.
+                  // Progress 100 carries a removal; the device is taken out of the list on the UI
+                  // thread, like every other change to it.
                   worker.ReportProgress(100, radio);
                 }
               }
@@ -128,7 +129,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
             DeviceInfo device = _devices.FirstOrDefault(it => it.Group == radio.Group && it.Number == radio.Number && it.EndPoint.Address.Equals(radio.EndPoint.Address));
             if (device == null)
             {
-              _devices.Add(radio);
+              lock (_devices)
+                _devices.Add(radio);
 
               if (Discovery.DeviceDiscovered != null)
                 Discovery.DeviceDiscovered.Invoke(radio);
@@ -138,7 +140,11 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
             break;
 
           case 100:
-            if (DeviceRemoved != null)
+            // The worker reports an expired device again until it is removed here.
+            bool removed;
+            lock (_devices)
+              removed = _devices.Remove(radio);
+            if (removed && DeviceRemoved != null)
               DeviceRemoved.Invoke(radio);
             break;
         }

@@ -182,6 +182,11 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                     // Connect clears Radio so a later RadioAdded event can try again.
                     if (Radio.Connected || Radio.Connect())
                     {
+                        // The same radio may be picked again after it lost its connection, so
+                        // its handlers are removed before they are added.
+                        Radio.PropertyChanged -= Radio_PropertyChanged;
+                        Radio.SliceRemoved -= Radio_SliceRemoved;
+                        Radio.SliceAdded -= Radio_SliceAdded;
                         Radio.PropertyChanged += Radio_PropertyChanged;
                         Radio.SliceRemoved += Radio_SliceRemoved;
                         Radio.SliceAdded += Radio_SliceAdded;
@@ -304,6 +309,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                 Radio.SliceAdded -= Radio_SliceAdded;
                 if (discR && Radio.Connected) Radio.Disconnect();
                 if (Slice != null) Slice.PropertyChanged -= Slice_PropertyChanged;
+                Slice = null;
                 Radio = null;
             }
             Connected = false;
