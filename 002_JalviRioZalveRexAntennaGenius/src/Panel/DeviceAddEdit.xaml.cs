@@ -65,6 +65,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                 this.DataContext = null;
                 this.DataContext = this.Device;
             }
+            discovery.Dispose();
         }
     }
 }

@@ -336,8 +336,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             df[0].IsChecked = Topmost;
             df[2].IsEnabled = df[3].IsEnabled = df[1].IsEnabled = Device.State == DeviceState.Connected;
             df[3].IsEnabled = Device.State == DeviceState.Connected &&  (RadioA != null && RadioB != null && (RadioA.Mode == DeviceMode.LAN || RadioB.Mode == DeviceMode.LAN));
-            // The last assignment to df[3] is the value that takes effect.
-            df[3].IsEnabled = Device.Configuration.Stack != null && Device.Configuration.Stack.Mode != StackMode.Slave;
+            // df[3] takes both conditions.
+            df[3].IsEnabled &= Device.Configuration.Stack != null && Device.Configuration.Stack.Mode != StackMode.Slave;
             df[4].IsEnabled = true;
             df[5].IsEnabled = true;
 

@@ -277,9 +277,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             mitems[0].IsChecked = this.Topmost;
             mitems[1].IsEnabled = mitems[2].IsEnabled = mitems[3].IsEnabled = this.Device.State == Client.DeviceState.Connected;
             mitems[3].IsEnabled = this.Device.State == Client.DeviceState.Connected && this.Radio != null && this.Radio.Mode == Client.DeviceMode.LAN;
-            mitems[3].IsEnabled = this.Device.Configuration.Stack != null && this.Device.Configuration.Stack.Mode != Client.StackMode.Slave;
-            // This last assignment is the one that decides whether item 3 is enabled.
-            mitems[3].IsEnabled = this.Radio != null && this.Radio.Mode == Client.DeviceMode.LAN;
+            mitems[3].IsEnabled &= this.Device.Configuration.Stack != null && this.Device.Configuration.Stack.Mode != Client.StackMode.Slave;
+            // Item 3 takes every condition above.
+            mitems[3].IsEnabled &= this.Radio != null && this.Radio.Mode == Client.DeviceMode.LAN;
             mitems[4].IsEnabled = true;
             mitems[5].IsEnabled = true;
         }
