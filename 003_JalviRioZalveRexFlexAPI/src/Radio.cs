@@ -224,7 +224,8 @@ namespace JalviRio.ZalveRex.FlexAPI
     private void Worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
     {
       Response response = e.UserState as Response;
-      if (Worker == null || Worker.CancellationPending) return;
+      // Reports of a worker that Disconnect has stopped are dropped, even after a new Connect.
+      if (sender != Worker || Worker.CancellationPending) return;
       switch(e.ProgressPercentage)
       {
         case 0:
