@@ -75,22 +75,22 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
 		/// </summary>
 		public bool GetPosition(byte[] outs, int position)
 		{
-			int nc = position / 8;
-			int nr = position % 8;
+			int byteIndex = position / 8;
+			int bitIndex = position % 8;
 
-			return ((outs[nc] >> nr) & 1) == 1;
+			return ((outs[byteIndex] >> bitIndex) & 1) == 1;
 		}
 
 		private void SetPosition(byte[] outs, int position, bool active)
 		{
-			int NC = position / 8;
-			int NR = position % 8;
+			int byteIndex = position / 8;
+			int bitIndex = position % 8;
 
 			// Get current position
-			byte new_value = outs[NC];
+			byte new_value = outs[byteIndex];
 
 			// Set / reset the bit
-			byte bit = (byte) (1 << NR);
+			byte bit = (byte) (1 << bitIndex);
 
 			if (active)
 				new_value |= bit;
@@ -101,7 +101,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
 				new_value &= bit;
 			}
 
-			outs[NC] = new_value;
+			outs[byteIndex] = new_value;
 		}
 
 		public byte Get(int position)

@@ -102,11 +102,11 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                 List<DeviceInfo> discoveryExpired;
                 lock (_devices)
                   discoveryExpired = _devices.Where(it => it.DiscoverExpired).ToList();
-                foreach (DeviceInfo radio in discoveryExpired)
+                foreach (DeviceInfo device in discoveryExpired)
                 {
                   // Progress 100 carries a removal; the device is taken out of the list on the UI
                   // thread, like every other change to it.
-                  worker.ReportProgress(100, radio);
+                  worker.ReportProgress(100, device);
                 }
               }
             }
@@ -120,32 +120,32 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
       // Reports that arrive after StopDiscovery are dropped, since Worker is null by then.
       if (Worker != null && !Worker.CancellationPending)
       {
-        DeviceInfo radio = e.UserState as DeviceInfo;
+        DeviceInfo info = e.UserState as DeviceInfo;
         switch (e.ProgressPercentage)
         {
           case 0:
             // A unit is identified by group, number and sender address, so the same unit answering
             // on two adapters with one address is counted once.
-            DeviceInfo device = _devices.FirstOrDefault(it => it.Group == radio.Group && it.Number == radio.Number && it.EndPoint.Address.Equals(radio.EndPoint.Address));
+            DeviceInfo device = _devices.FirstOrDefault(it => it.Group == info.Group && it.Number == info.Number && it.EndPoint.Address.Equals(info.EndPoint.Address));
             if (device == null)
             {
               lock (_devices)
-                _devices.Add(radio);
+                _devices.Add(info);
 
               if (Discovery.DeviceDiscovered != null)
-                Discovery.DeviceDiscovered.Invoke(radio);
+                Discovery.DeviceDiscovered.Invoke(info);
             }
             else
-              device.Update(radio);
+              device.Update(info);
             break;
 
           case 100:
             // The worker reports an expired device again until it is removed here.
             bool removed;
             lock (_devices)
-              removed = _devices.Remove(radio);
+              removed = _devices.Remove(info);
             if (removed && DeviceRemoved != null)
-              DeviceRemoved.Invoke(radio);
+              DeviceRemoved.Invoke(info);
             break;
         }
       }

@@ -154,9 +154,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                 {
                     // On a repeated Connect the API is already initialised, so this runs the radio
                     // lookup at once for radios that were found before this handler was attached.
-                    API_RadioAdded(null);
+                    API_RadioDiscovered(null);
                 }
-                API.RadioDiscovered += API_RadioAdded;
+                API.RadioDiscovered += API_RadioDiscovered;
 
                 Connected = true;
             }
@@ -164,7 +164,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
         }
         #endregion
         #region - local -
-        private void API_RadioAdded(Radio radio)
+        private void API_RadioDiscovered(Radio radio)
         {
             if (_OnRadioListChanged != null)
             {
@@ -172,14 +172,14 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
             }
 
             // Picks a radio only when none is held or the held one has dropped its connection, so
-            // later RadioAdded events do not replace a working radio.
+            // later RadioDiscovered events do not replace a working radio.
             if((Radio == null) || Radio.Connected == false)
             {
                 if (RadioList.Any(it => it.SerialNumber == SerialNumber))
                 {
                     Radio = RadioList.FirstOrDefault(it => it.SerialNumber == SerialNumber);
                     // A radio that is already connected is used as it is; otherwise a failed
-                    // Connect clears Radio so a later RadioAdded event can try again.
+                    // Connect clears Radio so a later RadioDiscovered event can try again.
                     if (Radio.Connected || Radio.Connect())
                     {
                         // The same radio may be picked again after it lost its connection, so
@@ -191,8 +191,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                         Radio.SliceRemoved += Radio_SliceRemoved;
                         Radio.SliceAdded += Radio_SliceAdded;
                         
-                        // Runs the channel-added handler for every existing channel, because
-                        // SliceAdded only reports channels created after the subscription.
+                        // Runs the slice-added handler for every existing slice, because
+                        // SliceAdded only reports slices created after the subscription.
                         foreach(var it in Radio.Slices.Values)
                         {
                             Radio_SliceAdded(it);
@@ -205,11 +205,11 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                 }
             }
         }
-        private void Radio_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs pp)
+        private void Radio_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // An empty InUseIP is treated as the radio no longer being in use, so the tracked
-            // channel is released and the band is cleared.
-            if((pp.PropertyName == "InUseIP")
+            // slice is released and the band is cleared.
+            if((e.PropertyName == "InUseIP")
                 && (Radio.InUseIP == ""))
             {
                 if (Slice != null)
@@ -223,8 +223,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
         }
         private void Radio_SliceAdded(Slice slice)
         {
-            // Follows only the first channel whose index matches the configured channel index;
-            // other channels are ignored while one is held.
+            // Follows only the first slice whose index matches the configured slice index;
+            // other slices are ignored while one is held.
             if((Slice == null) 
                 && (slice.Index == Port.FlexRadio.SliceIndex))
             {
@@ -246,18 +246,18 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
                 Port.FlexRadio.Band = Band.NotSet;
             }
         }
-        private void Slice_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs pp)
+        private void Slice_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // RadioAck is handled like Frequency so that the band is set again once the radio
-            // acknowledges the channel.
-            if ((pp.PropertyName == "Frequency")
-                || (pp.PropertyName == "RadioAck"))
+            // acknowledges the slice.
+            if ((e.PropertyName == "Frequency")
+                || (e.PropertyName == "RadioAck"))
             {
                 SetFrequency((double)Slice.Frequency / 1000000);
             }
         }
         /// <summary>
-        /// Maps the channel frequency to a band, but only when the port is in LAN mode; other modes
+        /// Maps the slice frequency to a band, but only when the port is in LAN mode; other modes
         /// are left unchanged. The ranges are checked in MHz, so 14.074 gives Band_20m and 15.0
         /// gives Band_None.
         /// </summary>
@@ -299,15 +299,15 @@ namespace JalviRio.ZalveRex.AntennaGenius.Client
         /// Removes every subscription made by Connect; pass false to keep the radio session open
         /// while this connector lets go of it.
         /// </summary>
-        public void Disconnect(bool discR = true)
+        public void Disconnect(bool disconnectRadio = true)
         {
-            API.RadioDiscovered -= API_RadioAdded;
+            API.RadioDiscovered -= API_RadioDiscovered;
             if(Radio != null)
             {
                 Radio.PropertyChanged -= Radio_PropertyChanged;
                 Radio.SliceRemoved -= Radio_SliceRemoved;
                 Radio.SliceAdded -= Radio_SliceAdded;
-                if (discR && Radio.Connected) Radio.Disconnect();
+                if (disconnectRadio && Radio.Connected) Radio.Disconnect();
                 if (Slice != null) Slice.PropertyChanged -= Slice_PropertyChanged;
                 Slice = null;
                 Radio = null;
