@@ -21,7 +21,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
     /// </summary>
     public partial class App : System.Windows.Application
     {
-        internal static Mutex M { get; set; }
+        internal static Mutex Mutex { get; set; }
         internal static string SerialNumber { get; set; }
 
         internal static string Mode { get; set; }
@@ -42,11 +42,11 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
         {
             try
             {
-                M = Mutex.OpenExisting("AntennaGeniusDesktop");
+                Mutex = Mutex.OpenExisting("AntennaGeniusDesktop");
             }
             catch
             {
-                M = new Mutex(true, "AntennaGeniusDesktop");
+                Mutex = new Mutex(true, "AntennaGeniusDesktop");
             }
 
             System.Windows.Forms.Application.EnableVisualStyles();
@@ -78,9 +78,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                     // add an event to call DoConnect when the window is Activated
                     try
                     {
-                        Classes.Device itm = Configuration.Current.Devices[index];
+                        Classes.Device device = Configuration.Current.Devices[index];
                         window.Activated += (ss, ee) => {
-                            window.DoConnect(itm);
+                            window.DoConnect(device);
                         };
                     }
                     catch

@@ -27,11 +27,11 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
         public Device_Double(AntennaGenius.Classes.Device device)
         {
             InitializeComponent();
-            var g = Config = device;
+            Config = device;
             App.CurrentConfig = device;
 
             #region Configuration
-            Topmost = g.Topmost;
+            Topmost = device.Topmost;
             Title = string.Format("Antenna Genius - {0}", device.Name);
             // Both coordinates zero means no saved position, so the default startup location is
             // kept.
@@ -69,33 +69,33 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                 // Its position is saved when it closes.
                 if (RadioA.Outputs == null)
                 {
-                    var ff = new frmOutputs(null, false);
-                    ff.FormClosing += (sss, eee) =>
+                    var outputs = new frmOutputs(null, false);
+                    outputs.FormClosing += (sss, eee) =>
                     {
-                        device.OML_X = ff.Left;
-                        device.OML_Y = ff.Top;
+                        device.OML_X = outputs.Left;
+                        device.OML_Y = outputs.Top;
                         Configuration.Current.Save();
                     };
-                    ff.Left = device.OML_X;
-                    ff.Top = device.OML_Y;
+                    outputs.Left = device.OML_X;
+                    outputs.Top = device.OML_Y;
                     // A stored position of 0,0 is taken as "never saved", and the window is
                     // centered instead.
-                    if (ff.Left == 0 && ff.Top == 0) ff.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-                    RadioA.Outputs = ff;
+                    if (outputs.Left == 0 && outputs.Top == 0) outputs.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+                    RadioA.Outputs = outputs;
                 }
                 if (RadioB.Outputs == null)
                 {
-                    var ff = new frmOutputs(null, false);
-                    ff.FormClosing += (sss, eee) =>
+                    var outputs = new frmOutputs(null, false);
+                    outputs.FormClosing += (sss, eee) =>
                     {
-                        device.OMR_X = ff.Left;
-                        device.OMR_Y = ff.Top;
+                        device.OMR_X = outputs.Left;
+                        device.OMR_Y = outputs.Top;
                         Configuration.Current.Save();
                     };
-                    ff.Left = device.OMR_X;
-                    ff.Top = device.OMR_Y;
-                    if (ff.Left == 0 && ff.Top == 0) ff.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-                    RadioB.Outputs = ff;
+                    outputs.Left = device.OMR_X;
+                    outputs.Top = device.OMR_Y;
+                    if (outputs.Left == 0 && outputs.Top == 0) outputs.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+                    RadioB.Outputs = outputs;
                 }
             };
             Device.OnStatusUpdated += (ss, ee) =>
@@ -138,7 +138,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             antennas.Children.Clear();
             for (var i = 0; i < Device.Antennas.Count; i++)
             {
-                var c = new Antenna_Double()
+                var antenna = new Antenna_Double()
                 {
                     HorizontalAlignment = HorizontalAlignment.Left,
                     VerticalAlignment = VerticalAlignment.Top,
@@ -146,9 +146,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                     Width = 135,
                     Tag = i + 1
                 };
-                c.PortAChange += Antenna_Double_PortAChange;
-                c.PortBChange += Antenna_Double_PortBChange;
-                antennas.Children.Add(c);
+                antenna.PortAChange += Antenna_Double_PortAChange;
+                antenna.PortBChange += Antenna_Double_PortBChange;
+                antennas.Children.Add(antenna);
             }
 
             // The width is reset to the XAML width of 157.
@@ -158,25 +158,25 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
         private void RefreshAntennas()
         {
             // calculate position
-            var p = 0;
-            foreach (var p1 in antennas.Children.OfType<Antenna_Double>())
+            var visible = 0;
+            foreach (var item in antennas.Children.OfType<Antenna_Double>())
             {
-                p1.Visibility = Visibility.Hidden;
+                item.Visibility = Visibility.Hidden;
                 try
                 {
                     // Each control's Tag holds its index + 1 from CreateAntennas. If the lookup or
                     // SetAntenna throws, the exception is swallowed and that control stays hidden.
-                    var a = Device.Antennas[(int)p1.Tag];
-                    p1.SetAntenna(a);
+                    var antenna = Device.Antennas[(int)item.Tag];
+                    item.SetAntenna(antenna);
 
                     // An antenna is listed when it covers either port's current band, or when it
                     // is already selected on either port even though it no longer suits that band.
-                    if (a.Bands.HasFlag(Device.Ports['A'].Band) ||  a.Bands.HasFlag(Device.Ports['B'].Band) || Device.Ports['A'].Antenna?.Number == a.Number || Device.Ports['B'].Antenna?.Number == a.Number)
+                    if (antenna.Bands.HasFlag(Device.Ports['A'].Band) ||  antenna.Bands.HasFlag(Device.Ports['B'].Band) || Device.Ports['A'].Antenna?.Number == antenna.Number || Device.Ports['B'].Antenna?.Number == antenna.Number)
                     {
                         // Visible antennas stack in 33-pixel rows starting 10 pixels down, so the
                         // third visible one sits at 2 * 33 + 10 = 76.
-                        p1.Margin = new Thickness(10, p++ * 33 + 10, 0, 0);
-                        p1.Visibility = Visibility.Visible;
+                        item.Margin = new Thickness(10, visible++ * 33 + 10, 0, 0);
+                        item.Visibility = Visibility.Visible;
                     }
                 }
                 catch (Exception)
@@ -184,13 +184,13 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                 }
             }
 
-            if (p == 0)
+            if (visible == 0)
             {
-                p = 1;
+                visible = 1;
             }
             // An empty list is still sized for one row, so the height is 1 * 33 + 15 + 110 = 158.
             // That matches the XAML height. Two visible antennas give 191.
-            Height = p * 33 + 15 + 110;
+            Height = visible * 33 + 15 + 110;
         }
 
         private void RefreshData(Exception ex = null)
@@ -246,12 +246,12 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                     lblRadioBBand.ToolTip = "Radio band";
                 }
 
-                foreach (var r in antennas.Children.OfType<Antenna_Double>())
+                foreach (var item in antennas.Children.OfType<Antenna_Double>())
                 {
                     // RefreshState is called once from each port's side, with the ports swapped,
                     // so every antenna control reflects both A and B.
-                    r.RefreshState(Device.Ports['A'], Device.Ports['B'], Device);
-                    r.RefreshState(Device.Ports['B'], Device.Ports['A'], Device);
+                    item.RefreshState(Device.Ports['A'], Device.Ports['B'], Device);
+                    item.RefreshState(Device.Ports['B'], Device.Ports['A'], Device);
 
                     ((frmOutputs)RadioA.Outputs).SetAntenna(Device.Ports['A'].Antenna);
                     ((frmOutputs)RadioB.Outputs).SetAntenna(Device.Ports['B'].Antenna);
@@ -328,37 +328,37 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
 
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
-            var m = (ContextMenu)sender;
-            var df = m.Items.OfType<MenuItem>().ToArray();
+            var context = (ContextMenu)sender;
+            var mitems = context.Items.OfType<MenuItem>().ToArray();
             // These indexes follow the order of the MenuItems in the XAML: 0 always on top, 1
             // information, 2 configuration, 3 FlexRadio, 4 firmware, 5 about. Reordering the menu
             // changes which item each line affects.
-            df[0].IsChecked = Topmost;
-            df[2].IsEnabled = df[3].IsEnabled = df[1].IsEnabled = Device.State == DeviceState.Connected;
-            df[3].IsEnabled = Device.State == DeviceState.Connected &&  (RadioA != null && RadioB != null && (RadioA.Mode == DeviceMode.LAN || RadioB.Mode == DeviceMode.LAN));
-            // df[3] takes both conditions.
-            df[3].IsEnabled &= Device.Configuration.Stack != null && Device.Configuration.Stack.Mode != StackMode.Slave;
-            df[4].IsEnabled = true;
-            df[5].IsEnabled = true;
+            mitems[0].IsChecked = Topmost;
+            mitems[2].IsEnabled = mitems[3].IsEnabled = mitems[1].IsEnabled = Device.State == DeviceState.Connected;
+            mitems[3].IsEnabled = Device.State == DeviceState.Connected &&  (RadioA != null && RadioB != null && (RadioA.Mode == DeviceMode.LAN || RadioB.Mode == DeviceMode.LAN));
+            // mitems[3] takes both conditions.
+            mitems[3].IsEnabled &= Device.Configuration.Stack != null && Device.Configuration.Stack.Mode != StackMode.Slave;
+            mitems[4].IsEnabled = true;
+            mitems[5].IsEnabled = true;
 
         }
 
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void MenuItem_AlwaysOnTop(object sender, RoutedEventArgs e)
         {
             // The setting and the window state are toggled together and saved at once.
             Config.Topmost = Topmost = !Topmost;
             Configuration.Current.Save();
         }
 
-        private void MenuItem_Click_1(object sender, RoutedEventArgs e)
+        private void MenuItem_Configuration(object sender, RoutedEventArgs e)
         {
             var frm = new frmConfiguration(Device);
             // Topmost is dropped during the modal dialog so this window does not cover it, and
             // restored afterwards.
-            var m = Topmost;
+            var topmost = Topmost;
             Topmost = false;
             var result = frm.ShowDialog();
-            Topmost = m;
+            Topmost = topmost;
             switch (result)
             {
                 case System.Windows.Forms.DialogResult.OK:
@@ -377,30 +377,30 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             }
         }
 
-        private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+        private void MenuItem_FlexRadio(object sender, RoutedEventArgs e)
         {
             var frm = new frmConfigurationFlex(!Device.Configuration.Version.MultiChannel);
-            var m = Topmost;
+            var topmost = Topmost;
             Topmost = false;
             frm.ShowDialog();
-            Topmost = m;
+            Topmost = topmost;
         }
 
         private void Antenna_Double_PortAChange(object sender, RoutedEventArgs e)
         {
-            var a = e.OriginalSource as Antenna_Double;
+            var antenna = e.OriginalSource as Antenna_Double;
             // Available[1] gates selection for port A, and Available[2] does the same for port B
-            // on line 355.
-            if (a.Available[1]) Device.SelectAntenna(RadioA.Channel, (Antenna)sender);
+            // in Antenna_Double_PortBChange.
+            if (antenna.Available[1]) Device.SelectAntenna(RadioA.Channel, (Antenna)sender);
         }
 
         private void Antenna_Double_PortBChange(object sender, RoutedEventArgs e)
         {
-            var a = e.OriginalSource as Antenna_Double;
-            if (a.Available[2]) Device.SelectAntenna(RadioB.Channel, (Antenna)sender);
+            var antenna = e.OriginalSource as Antenna_Double;
+            if (antenna.Available[2]) Device.SelectAntenna(RadioB.Channel, (Antenna)sender);
         }
 
-        private void MenuItem_Click_3(object sender, RoutedEventArgs e)
+        private void MenuItem_Upgrade(object sender, RoutedEventArgs e)
         {
             var frm = new frmUpgrade(Config);
             // The upgrade dialog is shown only when Device.Upgrade returns true. The client
@@ -414,16 +414,15 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             }
         }
 
-        private void MenuItem_Click_4(object sender, RoutedEventArgs e)
+        private void MenuItem_About(object sender, RoutedEventArgs e)
         {
-            var m = Topmost;
+            var topmost = Topmost;
             Topmost = false;
-            var frmAbout = new frmAbout();
-            frmAbout.ShowDialog();
-            Topmost = m;
+            new frmAbout().ShowDialog();
+            Topmost = topmost;
         }
 
-        private void MenuItem_Click_5(object sender, RoutedEventArgs e)
+        private void MenuItem_Information(object sender, RoutedEventArgs e)
         {
             var ipInformation = Device.GetIPInformation();
             var info = new InfoNetwork();

@@ -284,7 +284,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             mitems[5].IsEnabled = true;
         }
 
-        private void MenuItem_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void MenuItem_AlwaysOnTop(object sender, System.Windows.RoutedEventArgs e)
         {
             this.Config.Topmost = this.Topmost = !this.Topmost;
             Classes.Configuration.Current.Save();
@@ -305,7 +305,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
         /// Topmost is turned off around the modal dialog so the dialog is not hidden behind this
         /// window, then restored.
         /// </summary>
-        private void MenuItem_Click_1(object sender, System.Windows.RoutedEventArgs e)
+        private void MenuItem_Configuration(object sender, System.Windows.RoutedEventArgs e)
         {
             var config = new frmConfiguration(this.Device);
             bool topmost = this.Topmost;
@@ -330,7 +330,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             }
         }
 
-        private void MenuItem_Click_2(object sender, System.Windows.RoutedEventArgs e)
+        private void MenuItem_FlexRadio(object sender, System.Windows.RoutedEventArgs e)
         {
             var rigconfig = new frmConfigurationFlex(!this.Device.Configuration.Version.MultiChannel);
             bool topmost = this.Topmost;
@@ -346,7 +346,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
         /// The upgrade dialog is shown only if the unit accepts the upgrade request. The panel
         /// reconnects afterwards.
         /// </summary>
-        private void MenuItem_Click_3(object sender, System.Windows.RoutedEventArgs e)
+        private void MenuItem_Upgrade(object sender, System.Windows.RoutedEventArgs e)
         {
             var upgrade = new frmUpgrade(this.Config);
             if (this.Device.Upgrade())
@@ -359,7 +359,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             }
         }
 
-        private void MenuItem_Click_4(object sender, System.Windows.RoutedEventArgs e)
+        private void MenuItem_About(object sender, System.Windows.RoutedEventArgs e)
         {
             bool topmost = this.Topmost;
             this.Topmost = false;
@@ -370,7 +370,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
         /// <summary>
         /// Collects identity, version, network and per-port details into one property list.
         /// </summary>
-        private void MenuItem_Click_5(object sender, System.Windows.RoutedEventArgs e)
+        private void MenuItem_Information(object sender, System.Windows.RoutedEventArgs e)
         {
             var info = this.Device.GetIPInformation();
             var list = new Classes.InfoNetwork()

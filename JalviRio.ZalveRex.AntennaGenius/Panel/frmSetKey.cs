@@ -82,7 +82,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
                 {
                     // Numpad digits NumPad0..NumPad9 (96..105) are folded onto D0..D9 (48..57), so
                     // NumPad5 (101) is stored as 53 and collides with the top-row 5.
-                    if (keycode >= 96 && keycode <= 105) keycode -= 48;
+                    if (keycode >= (int)Keys.NumPad0 && keycode <= (int)Keys.NumPad9) keycode -= Keys.NumPad0 - Keys.D0;
                     
                     // Numpad operators are remapped to their ASCII codes, so numpad * and Shift+8
                     // style bindings compare by character rather than by physical key.
@@ -123,7 +123,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             if (keycode >= 32 && keycode <= 126)
             {
                 // Same numpad folding as the key handler, so the label shows D5 for both fives.
-                if (keycode >= 96 && keycode <= 105) keycode -= 48;
+                if (keycode >= (int)Keys.NumPad0 && keycode <= (int)Keys.NumPad9) keycode -= Keys.NumPad0 - Keys.D0;
 
                 s += (s != "" ? "+" : "") + ((Keys)keycode).ToString();
             }
@@ -137,9 +137,7 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
 
             // The output being edited is excluded, so keeping its own current shortcut is never
             // reported as taken.
-            var tocheck = outputs.Where(it => it != output && it.Key > 0).ToList();
-
-            return !tocheck.Any(it => it.Key == (int)key && it.Modifier == (int)modifier);
+            return !outputs.Where(it => it != output && it.Key > 0).Any(it => it.Key == (int)key && it.Modifier == (int)modifier);
         }
 
         protected override void Dispose(bool disposing)

@@ -67,10 +67,10 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel.Controls
 
             // Converts the port's band to the Band flags type by name, so the name must exist in
             // Band or Parse throws.
-            var banda = (Band)Enum.Parse(typeof(Band), radio.Band.ToString());
+            var band = (Band)Enum.Parse(typeof(Band), radio.Band.ToString());
 
             // True only when every flag of the current band is set in the antenna's Bands mask.
-            var banded = ((Antenna.Bands & banda) == banda);
+            var banded = ((Antenna.Bands & band) == band);
             var selected = (radio.Antenna == Antenna);
 
             if (device.Configuration.Stack != null && device.Configuration.Stack.Mode != StackMode.Disabled)
@@ -110,21 +110,21 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel.Controls
 
             if (radio.Channel == 2)
             {
-                var solidColorBrush = Brushes.Transparent;
+                var background = Brushes.Transparent;
 
                 // Reads both side cells, so the centre reflects port 1's earlier refresh and port
                 // 2's current one.
                 if (Aborder.Background == Brushes.Transparent && Bborder.Background == Brushes.Transparent)
-                    solidColorBrush = Brushes.Transparent;
+                    background = Brushes.Transparent;
 
                 if (Aborder.Background == Brushes.Silver || Bborder.Background == Brushes.Silver)
-                    solidColorBrush = Brushes.Silver;
+                    background = Brushes.Silver;
 
                 // Green is checked on A and Blue on B; port 1's green wins when both are selected.
-                if (solidColorBrush != Red && (Aborder.Background == Green || Bborder.Background == Blue))
-                    solidColorBrush = Aborder.Background == Green ? Green : Blue;
+                if (background != Red && (Aborder.Background == Green || Bborder.Background == Blue))
+                    background = Aborder.Background == Green ? Green : Blue;
 
-                this.border.Background = solidColorBrush;
+                this.border.Background = background;
             }
 
             // Transmitting on either port through this antenna paints the centre red after every

@@ -47,9 +47,9 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel.Controls
         /// </summary>
         public void RefreshState(Port radio, Device device)
         {
-            var banda = (Band)Enum.Parse(typeof(Band), radio.Band.ToString());
+            var band = (Band)Enum.Parse(typeof(Band), radio.Band.ToString());
 
-            Available = ((Antenna.Bands & banda) == banda);
+            Available = ((Antenna.Bands & band) == band);
             Selected = (radio.Antenna == Antenna);
 
             if (device.Configuration.Stack != null && device.Configuration.Stack.Mode != StackMode.Disabled)

@@ -42,8 +42,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel.Controls
 
             // Another output uses this position when its value there is non-zero, whatever the
             // state; this item's own output is excluded.
-            foreach (AntennaOutput dd in other.Where(it => it != output && it.HasOutputs() && it.Get(Position) != 0))
-                Used.Add("-  " + dd.Parent.Name + " [" + dd.Name + "]");
+            foreach (AntennaOutput otherOutput in other.Where(it => it != output && it.HasOutputs() && it.Get(Position) != 0))
+                Used.Add("-  " + otherOutput.Parent.Name + " [" + otherOutput.Name + "]");
             RefreshState();
         }
 
