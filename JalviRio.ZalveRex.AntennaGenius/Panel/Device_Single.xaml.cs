@@ -277,9 +277,8 @@ namespace JalviRio.ZalveRex.AntennaGenius.Panel
             mitems[0].IsChecked = this.Topmost;
             mitems[1].IsEnabled = mitems[2].IsEnabled = mitems[3].IsEnabled = this.Device.State == Client.DeviceState.Connected;
             mitems[3].IsEnabled = this.Device.State == Client.DeviceState.Connected && this.Radio != null && this.Radio.Mode == Client.DeviceMode.LAN;
+            // Item 3 takes both conditions.
             mitems[3].IsEnabled &= this.Device.Configuration.Stack != null && this.Device.Configuration.Stack.Mode != Client.StackMode.Slave;
-            // Item 3 takes every condition above.
-            mitems[3].IsEnabled &= this.Radio != null && this.Radio.Mode == Client.DeviceMode.LAN;
             mitems[4].IsEnabled = true;
             mitems[5].IsEnabled = true;
         }
